@@ -20,8 +20,6 @@ using Plugin.Media;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using System.Threading.Tasks;
-using Android.Graphics;
-using Android.Telephony;
 
 namespace DemoApp
 {

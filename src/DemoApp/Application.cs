@@ -4,12 +4,7 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using JPush;
-using BELMEZA.SOLVITRO.App.Commons;
 using PublicService.Android;
-using SQLite.Net;
-using BELMEZA.SOLVITRO.App.XF.DataBase;
-using Com.Baidu.Mapapi;
-using BELMEZA.SOLVITRO.App.XF.ModelPack;
 
 namespace DemoApp
 {

@@ -1,21 +1,14 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.Hardware;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.App;
-using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Com.Baidu.Location;
-using Com.Baidu.Map;
-using Com.Baidu.Mapapi;
-using BELMEZA.SOLVITRO.App.XF.DataBase;
-using BELMEZA.SOLVITRO.App.XF.ModelPack;
 using JPush;
-using NanoHttpd;
 using PublicService.Android;
 
 namespace DemoApp

@@ -1,9 +1,7 @@
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Util;
 using Android.Widget;
 
 namespace DemoApp

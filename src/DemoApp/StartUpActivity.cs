@@ -1,6 +1,5 @@
 using System;
 using Android;
-using Android.Accounts;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -12,13 +11,8 @@ using Android.Views;
 using Android.Widget;
 using System.Threading.Tasks;
 using PublicService.Android;
-using BELMEZA.SOLVITRO.App.XF.DataBase;
-using BELMEZA.SOLVITRO.App.XF.ModelPack;
 using Com.Baidu.Location;
-using Com.Baidu.Mapapi;
-using Android.Telephony;
 using ICSharpCode.SharpZipLib.Zip;
-using BELMEZA.SOLVITRO.App.Commons;
 
 namespace DemoApp
 {
@@ -40,6 +34,17 @@ namespace DemoApp
         public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
         {
             base.OnCreate(savedInstanceState, persistentState);
+        }
+        /// <summary>
+        /// 启动时申请定位权限（请求码0）
+        /// </summary>
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (ContextCompat.CheckSelfPermission(this, Manifest.Permission.AccessFineLocation) != (int)Android.Content.PM.Permission.Granted)
+            {
+                ActivityCompat.RequestPermissions(this, new string[] { Manifest.Permission.AccessFineLocation }, 0);
+            }
         }
         protected override void OnResume()
         {

@@ -230,7 +230,7 @@ namespace BELMEZA.Core.Extension
             // Passes ushort.MaxValue as the cap, so only the type range limits the result.
             return ToUInt16(obj, (ushort)0, ushort.MaxValue);
         }
-        public static ushort ToUInt16(this object obj, ushort defaultValue, ushort maxValueAllowed = 0)
+        public static ushort ToUInt16(this object obj, ushort defaultValue, ushort maxValueAllowed = ushort.MaxValue)
         {
             if (obj == null)
                 return defaultValue;

@@ -67,6 +67,11 @@ namespace Notification.Droid.ReceiverHandlers
             string Extra = bundle.GetString(JPushInterface.ExtraExtra);
             string NotificationID = bundle.GetString(JPushInterface.ExtraNotificationId);
             string MsgID = bundle.GetString(JPushInterface.ExtraMsgId);
+            // 打开预警通知界面
+            Intent intent = new Intent(Application.Context, typeof(DemoApp.NotifyActivity));
+            intent.SetFlags(ActivityFlags.NewTask);
+            intent.PutExtras(bundle);
+            Application.Context.StartActivity(intent);
         }
     }
     /// <summary>
@@ -86,6 +91,8 @@ namespace Notification.Droid.ReceiverHandlers
             string ContentType = bundle.GetString(JPushInterface.ExtraContentType);
             string HtmlPath = bundle.GetString("cn.jpush.android.HTML_PATH");
             string Resourcesso = bundle.GetString("cn.jpush.android.HTML_RES");
+            DemoApp.AppContext.LastedPushNotificationTitle = Title;
+            DemoApp.AppContext.LastedPushAlert = Alert;
         }
     }
     /// <summary>

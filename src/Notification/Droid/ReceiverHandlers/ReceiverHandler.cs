@@ -40,13 +40,14 @@ namespace Notification.Droid.ReceiverHandlers
             {
                 var handler = Handlers[action];
                 // The handler runs off the caller's thread. The faulted continuation observes and
-                // swallows the exception, so a failing handler's error is never left unobserved.
+                // swallows the exception, so a failing handler's error is never left unobserved; the last
+                // continuation runs either way, so Handle completes whether the handler failed or not.
                 await Task.Run(() => handler.Handle(bundle)).ContinueWith(t =>
                 {
                     t.Exception.Handle(e => true);
                 }, TaskContinuationOptions.OnlyOnFaulted).ContinueWith(t =>
                 {
-                }, TaskContinuationOptions.OnlyOnCanceled);
+                }, TaskContinuationOptions.None);
             }
         }
 

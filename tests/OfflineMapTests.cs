@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("phone")]
+    public class OfflineMapTests
+    {
+        readonly Phone phone;
+
+        public OfflineMapTests(Phone phone)
+        {
+            this.phone = phone;
+            phone.Reset();
+        }
+
+        string Area => Path.Combine(phone.Storage, "MapData", "350600");
+
+        string Tile(int row) => phone.Call("AndroidMethod.Offline {\"tilematrix\":" + Caches.Level + ",\"tilerow\":" + row + ",\"tilecol\":" + Caches.Col + ",\"offset\":0}");
+
+        [Fact]
+        public void DownMapFetchesAndUnpacksTheAreaThatOfflineThenReads()
+        {
+            string shown = phone.Run("AndroidMethod.DownMap 350600", "下载完成");
+            Assert.Contains("window.downDes('{\"areaCode\":\"350600\",\"state\":\"正在建立连接\",\"downEnd\":false}')", shown);
+            Assert.Contains("window.percent('{\"areaCode\":\"350600\",\"percent\":", shown);
+            Assert.Contains("window.downDes('{\"areaCode\":\"350600\",\"state\":\"下载完成\",\"downEnd\":true}')", shown);
+            Assert.True(File.Exists(Path.Combine(Area, "conf.xml")));
+            Assert.True(Directory.Exists(Path.Combine(Area, "_alllayers")));
+            Assert.False(File.Exists(Path.Combine(Area, "350600.zip")));
+            Assert.Contains("350600,", (string)JObject.Parse(phone.Call("AndroidMethod.GetDownMapLocation"))["areaCodes"]);
+            Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row))["base64"]);
+            Assert.Null((string)JObject.Parse(Tile(Caches.Row + 1))["base64"]);
+        }
+
+        [Fact]
+        public void DownMapReportsAnAreaWithoutPackage()
+        {
+            Assert.Contains("window.downToast('服务器未找到对应的地图包')", phone.Run("AndroidMethod.DownMap 999999", "downToast"));
+        }
+
+        [Fact]
+        public void RemoteCallsFailQuietlyWithTheServerStopped()
+        {
+            phone.Server.Stop();
+            try
+            {
+                Assert.Contains("window.downToast('下载失败,请重试')", phone.Run("AndroidMethod.DownMap 350601", "downToast"));
+                Assert.Equal("", phone.Call("AndroidMethod.GetMeteo"));
+            }
+            finally
+            {
+                phone.Server.Start();
+            }
+        }
+
+        [Fact]
+        public void DelMapRemovesTheArea()
+        {
+            Directory.CreateDirectory(Path.Combine(phone.Storage, "MapData", "350602"));
+            Assert.Contains("window.AndroidMethod.DelMapCallBack('{\"state\":\"\",\"areaCode\":\"350602\",\"downEnd\":true}')", phone.Run("AndroidMethod.DelMap 350602", "DelMapCallBack"));
+            Assert.False(Directory.Exists(Path.Combine(phone.Storage, "MapData", "350602")));
+        }
+
+        [Fact]
+        public void GetMeteoGivesTheWeatherWithoutDegreeSigns()
+        {
+            Assert.Equal("{\"weatherinfo\":{\"city\":\"漳州\",\"temp1\":\"25\"}}", phone.Call("AndroidMethod.GetMeteo"));
+        }
+    }
+}
