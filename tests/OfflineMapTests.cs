@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace Tests
 
         string Area => Path.Combine(phone.Storage, "MapData", "350600");
 
-        string Tile(int row) => phone.Call("AndroidMethod.Offline {\"tilematrix\":" + Caches.Level + ",\"tilerow\":" + row + ",\"tilecol\":" + Caches.Col + ",\"offset\":0}");
+        string Tile(int row, int col = Caches.Col) => phone.Call("AndroidMethod.Offline {\"tilematrix\":" + Caches.Level + ",\"tilerow\":" + row + ",\"tilecol\":" + col + ",\"offset\":0}");
 
         [Fact]
         public void DownMapFetchesAndUnpacksTheAreaThatOfflineThenReads()
@@ -33,6 +34,20 @@ namespace Tests
             Assert.Contains("350600,", (string)JObject.Parse(phone.Call("AndroidMethod.GetDownMapLocation"))["areaCodes"]);
             Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row))["base64"]);
             Assert.Null((string)JObject.Parse(Tile(Caches.Row + 1))["base64"]);
+        }
+
+        [Fact]
+        public void OfflinePassesOverAnAreaThatLacksTheTile()
+        {
+            // 350603 is a compact-V2 cache; 350604 an exploded one whose tile stands a column to the right.
+            string cache = Caches.Write(Caches.Exploded), loose = Path.Combine(cache, "_alllayers", "L03", "R00000A05");
+            File.Move(Path.Combine(loose, "C0000012C.png"), Path.Combine(loose, "C0000012D.png"));
+            ZipFile.CreateFromDirectory(Caches.Write(Caches.CompactV2), Path.Combine(phone.Served, "350603.zip"));
+            ZipFile.CreateFromDirectory(cache, Path.Combine(phone.Served, "350604.zip"));
+            phone.Run("AndroidMethod.DownMap 350603", "下载完成");
+            phone.Run("AndroidMethod.DownMap 350604", "下载完成");
+            Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row))["base64"]);
+            Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row, Caches.Col + 1))["base64"]);
         }
 
         [Fact]

@@ -472,7 +472,15 @@ namespace DemoApp
                 System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(_BasePath);
                 foreach (var item in folder.GetDirectories())
                 {
-                    byte[] bytes = BELMEZA.MapService.ArcGIS.CacheHelper.GetTiled(item.FullName, level, row, col, offsetSize);
+                    byte[] bytes;
+                    try
+                    {
+                        bytes = BELMEZA.MapService.ArcGIS.CacheHelper.GetTiled(item.FullName, level, row, col, offsetSize);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
                     if (bytes.Length > 200)
                     {
                         md.base64 = System.Convert.ToBase64String(bytes);
