@@ -51,6 +51,20 @@ namespace Tests
         }
 
         [Fact]
+        public void DownMapUnpacksAgainOverAnAreaThatOfflineRead()
+        {
+            ZipFile.CreateFromDirectory(Caches.Write(Caches.Compact), Path.Combine(phone.Served, "350605.zip"));
+            ZipFile.CreateFromDirectory(Caches.Write(Caches.CompactV2), Path.Combine(phone.Served, "350606.zip"));
+            phone.Run("AndroidMethod.DownMap 350605", "下载完成");
+            phone.Run("AndroidMethod.DownMap 350606", "下载完成");
+            Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row))["base64"]);
+            Assert.Null((string)JObject.Parse(Tile(Caches.Row + 1))["base64"]);
+            Assert.Contains("下载完成", phone.Run("AndroidMethod.DownMap 350605", "下载完成"));
+            Assert.Contains("下载完成", phone.Run("AndroidMethod.DownMap 350606", "下载完成"));
+            Assert.Equal(Convert.ToBase64String(Caches.Tile), (string)JObject.Parse(Tile(Caches.Row))["base64"]);
+        }
+
+        [Fact]
         public void DownMapReportsAnAreaWithoutPackage()
         {
             Assert.Contains("window.downToast('服务器未找到对应的地图包')", phone.Run("AndroidMethod.DownMap 999999", "downToast"));

@@ -60,7 +60,7 @@ namespace BELMEZA.MapService.ArcGIS
 
             row -= newrow;
             col -= newcol;
-            FileStream fs = new FileStream(bundlx, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(bundlx, FileMode.Open, FileAccess.Read);
 
             // The index has a 16-byte header followed by one 5-byte entry per tile, column-major:
             // offset = 16 + (col * PacketSize + row) * 5.
@@ -98,7 +98,7 @@ namespace BELMEZA.MapService.ArcGIS
 
         private static byte[] GetImageFromBundle(int startPos, string bundle)
         {
-            FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
             fs.Seek(startPos, SeekOrigin.Begin);
             byte[] imgSize = new byte[4];
             fs.Read(imgSize, 0, imgSize.Length);
@@ -110,8 +110,7 @@ namespace BELMEZA.MapService.ArcGIS
             {
                 try
                 {
-                    // Read errors are swallowed, so a partly filled buffer can be returned; the
-                    // stream is closed only when this read succeeds.
+                    // Read errors are swallowed, so a partly filled buffer can be returned.
                     fs.Read(img, 0, imgSizeValue);
                     fs.Close();
                 }

@@ -50,7 +50,7 @@ namespace BELMEZA.MapService.ArcGIS
             row -= newrow;
             col -= newcol;
                      
-            FileStream fs = new FileStream(bundlx, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(bundlx, FileMode.Open, FileAccess.Read);
 
             int tempRow = config.CacheStorageInfo.PacketSize * (row / config.CacheStorageInfo.PacketSize);
             int tempCol = config.CacheStorageInfo.PacketSize * (col / config.CacheStorageInfo.PacketSize);
