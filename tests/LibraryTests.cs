@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BELMEZA.Core.Extension;
@@ -81,6 +82,7 @@ namespace Tests
         public void FilterSqlAndCutString()
         {
             Assert.Equal("ab（0 x1）", "a;b(0x1)".FilterSql());
+            Assert.Equal("O''Brien'' --", "O'Brien' --".FilterSql());
             Assert.Equal("", ((string)null).FilterSql());
             Assert.Equal("abc...", "abcdef".CutString(3));
             Assert.Equal("abc", "abcdef".CutString(3, false));
@@ -110,6 +112,26 @@ namespace Tests
             Assert.Equal(Caches.CompactV2, info.CacheStorageInfo.StorageFormat);
             Assert.Equal(128, info.CacheStorageInfo.PacketSize);
             Assert.Null(new CacheInfoParse().Parse("<CacheInfo><TileCacheInfo>"));
+        }
+
+        [Fact]
+        public void DotDecimalsReadTheSameUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(12, "12.9".ToInt32());
+                Assert.Equal(0.5m, "0.5".ToDecimal(0m));
+                TileCacheInfo tiles = new CacheInfoParse().Parse(Caches.Conf(Caches.CompactV2).Replace("<X>-400<", "<X>-400.5<")).TileCacheInfo;
+                Assert.Equal(-400.5, tiles.TileOrigin.X);
+                Assert.Equal(0.17597860391829506, tiles.LODInfos[0].Resolution, 12);
+                Assert.Equal(Caches.Resolution, tiles.LODInfos[1].Resolution, 12);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

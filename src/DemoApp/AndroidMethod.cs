@@ -198,11 +198,15 @@ namespace DemoApp
                     pm.msg = "未选择图片";
                     return pm;
                 }
-                var bytes = StreamToBytes(file.GetStream());
+                byte[] bytes;
+                using (Stream stream = file.GetStream())
+                {
+                    bytes = StreamToBytes(stream);
+                }
                 pm.base64 = System.Convert.ToBase64String(bytes);
                 pm.path = file.Path;
                 string[] pmname = file.Path.Split('.');
-                pm.fileName = pmname.Length > 2 ? pmname[2] : "";
+                pm.fileName = pmname.Length > 1 ? pmname[pmname.Length - 1] : "";
                 file.Dispose();
 
             }
@@ -316,11 +320,13 @@ namespace DemoApp
                 request.Accept = "application/json";
                 request.Method = "GET";
                 request.ContentType = "multipart/form-data;";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader sr = new StreamReader(response.GetResponseStream());
-                dd = sr.ReadToEnd().Replace("℃", "");
-                sr.Close();
-                return dd;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                {
+                    dd = sr.ReadToEnd().Replace("℃", "");
+                    sr.Close();
+                    return dd;
+                }
             }
             catch (System.Exception)
             {

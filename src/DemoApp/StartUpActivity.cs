@@ -28,6 +28,11 @@ namespace DemoApp
         bool _isRefuse = false;
 
         /// <summary>
+        /// 已安排启动主界面
+        /// </summary>
+        bool _isStarted = false;
+
+        /// <summary>
         /// This overload runs only for persistable activities, so normal startup goes through the
         /// base OnCreate.
         /// </summary>
@@ -49,8 +54,11 @@ namespace DemoApp
         protected override void OnResume()
         {
             base.OnResume();
-            // OnResume fires again each time the screen returns, and each time it schedules a new
+            // OnResume fires again each time the screen returns; only the first schedules the
             // delayed start of MainActivity.
+            if (_isStarted)
+                return;
+            _isStarted = true;
             Task startupWork = new Task(() =>
             {
                 SimulateStartup();

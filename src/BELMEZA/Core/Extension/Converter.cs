@@ -169,7 +169,7 @@ namespace BELMEZA.Core.Extension
                 return defaultValue;
 
             decimal trueValue;
-            if (!decimal.TryParse(wantStr, out trueValue))
+            if (!decimal.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultValue;
 
             // The cap is applied before the range check, so "5000" with a cap of 100 gives 100.
@@ -214,7 +214,7 @@ namespace BELMEZA.Core.Extension
             decimal trueValue;
             // There is no length check here; text outside decimal's range fails TryParse and gives
             // defaultValue.
-            if (!decimal.TryParse(wantStr, out trueValue))
+            if (!decimal.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultValue;
 
             if (trueValue > maxValueAllowed)
@@ -249,7 +249,7 @@ namespace BELMEZA.Core.Extension
             }
 
             decimal trueValue;
-            if (!decimal.TryParse(wantStr, out trueValue))
+            if (!decimal.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultValue;
 
             if (trueValue > maxValueAllowed)
@@ -283,7 +283,7 @@ namespace BELMEZA.Core.Extension
             }
 
             decimal trueValue;
-            if (!decimal.TryParse(wantStr, out trueValue))
+            if (!decimal.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultVal;
 
             return trueValue;
@@ -310,7 +310,7 @@ namespace BELMEZA.Core.Extension
             }
 
             decimal trueValue;
-            if (!decimal.TryParse(wantStr, out trueValue))
+            if (!decimal.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return decimal.Zero;
 
             return trueValue;
@@ -334,7 +334,7 @@ namespace BELMEZA.Core.Extension
             }
 
             float trueValue;
-            if (!float.TryParse(wantStr, out trueValue))
+            if (!float.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultVal;
 
             return trueValue;
@@ -358,7 +358,7 @@ namespace BELMEZA.Core.Extension
             }
 
             double trueValue;
-            if (!double.TryParse(wantStr, out trueValue))
+            if (!double.TryParse(wantStr, System.Globalization.CultureInfo.InvariantCulture, out trueValue))
                 return defaultVal;
 
             return trueValue;

@@ -31,8 +31,10 @@ namespace BELMEZA.Core.Extension
             {
                 return "";
             }
-            // Semicolons are removed, ASCII parentheses become full-width ones and "0x" is split.
-            // Example: "a;b(0x1)" becomes "ab（0 x1）".
+            // Single quotes are doubled, so the text stays inside a quoted literal; semicolons are
+            // removed, ASCII parentheses become full-width ones and "0x" is split.
+            // Example: "a;b(0x1)'" becomes "ab（0 x1）''".
+            sqlString = sqlString.Replace("'", "''");
             sqlString = sqlString.Replace(";", "");
             sqlString = sqlString.Replace("(", "（");
             sqlString = sqlString.Replace(")", "）");

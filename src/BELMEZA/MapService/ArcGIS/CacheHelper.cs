@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 
 namespace BELMEZA.MapService.ArcGIS
@@ -11,14 +11,14 @@ namespace BELMEZA.MapService.ArcGIS
         /// Parsed configurations are cached for the process lifetime, keyed by file path; a changed
         /// conf.xml is not reread.
         /// </summary>
-        private static Dictionary<string, CacheInfo> _CacheInfos = new Dictionary<string, CacheInfo>();
+        private static ConcurrentDictionary<string, CacheInfo> _CacheInfos = new ConcurrentDictionary<string, CacheInfo>();
         public static double START_SCALES = 5.909951861175001E8;
         public static double START_RESOLUTION = 5.909951861175001E8;
 
         private static CacheInfo ReadXmlConfig(string xmlPath)
         {
-            // This check runs outside the lock while another thread may be adding; the check is
-            // repeated inside the lock before parsing.
+            // This check runs outside the lock while another thread may be adding, which the
+            // concurrent dictionary allows; the check is repeated inside the lock before parsing.
             if (_CacheInfos.ContainsKey(xmlPath))
                 return _CacheInfos[xmlPath];
 
@@ -35,7 +35,7 @@ namespace BELMEZA.MapService.ArcGIS
                 // the caller passes an offset.
                 cacheInfo.Offset = 0;
 
-                _CacheInfos.Add(xmlPath, cacheInfo);
+                _CacheInfos.TryAdd(xmlPath, cacheInfo);
                 return cacheInfo;
             }
         }

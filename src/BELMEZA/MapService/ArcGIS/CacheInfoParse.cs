@@ -184,16 +184,16 @@ namespace BELMEZA.MapService.ArcGIS
             // gives 5.9 * 10^8 = 590000000.
             if (val.ToUpper().Contains("E"))
             {
-                // double.Parse follows the current culture, so a comma-decimal locale can misread
-                // "0.5".
-                result = double.Parse(val.ToUpper().Split('E')[0]);
+                // double.Parse uses the invariant culture, so "0.5" reads the same under any
+                // locale.
+                result = double.Parse(val.ToUpper().Split('E')[0], System.Globalization.CultureInfo.InvariantCulture);
                 // The exponent after the E must be an integer; "1E-3" gives a power of -3 and so
                 // 0.001.
                 int pow = val.ToUpper().Split('E')[1].ToInt32();
                 result *= Math.Pow(10, pow);
             }
             else
-                result = double.Parse(val);
+                result = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
             return result;
         }
 
@@ -227,10 +227,10 @@ namespace BELMEZA.MapService.ArcGIS
                     switch (tileOriginReader.LocalName)
                     {
                         case "X":
-                            point.X = double.Parse(ReadElementContent(reader));
+                            point.X = double.Parse(ReadElementContent(reader), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "Y":
-                            point.Y = double.Parse(ReadElementContent(reader));
+                            point.Y = double.Parse(ReadElementContent(reader), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                     }
 

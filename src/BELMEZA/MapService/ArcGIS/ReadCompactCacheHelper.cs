@@ -49,7 +49,7 @@ namespace BELMEZA.MapService.ArcGIS
             return GetImageFromBundle(GetBundleStartPos(config, row, col, bundlx), bundle);
         }
 
-        private static int GetBundleStartPos(CacheInfo config, int row, int col, string bundlx)
+        private static long GetBundleStartPos(CacheInfo config, int row, int col, string bundlx)
         {
             if (!File.Exists(bundlx))
                 throw new Exception("未找到切片文件" + bundlx);
@@ -68,9 +68,9 @@ namespace BELMEZA.MapService.ArcGIS
             byte[] s = new byte[5];
             fs.Read(s, 0, s.Length);
 
-            // The offset is a 5-byte little-endian number; the top byte times 256^4 overflows int,
-            // so only offsets below 2^31 come out right.
-            int startPos = ((int)(s[4] & 0xFF)) * 256 * 256 * 256 * 256 + ((int)(s[3] & 0xFF)) * 256 * 256 * 256 + ((int)(s[2] & 0xFF)) * 256 * 256 + ((int)(s[1] & 0xFF)) * 256 + ((int)(s[0] & 0xFF));
+            // The offset is a 5-byte little-endian number, summed as a long so that offsets of 2^31
+            // and more come out right.
+            long startPos = ((long)(s[4] & 0xFF)) * 256 * 256 * 256 * 256 + ((long)(s[3] & 0xFF)) * 256 * 256 * 256 + ((int)(s[2] & 0xFF)) * 256 * 256 + ((int)(s[1] & 0xFF)) * 256 + ((int)(s[0] & 0xFF));
             return startPos;
         }
 
@@ -96,7 +96,7 @@ namespace BELMEZA.MapService.ArcGIS
             return bName;
         }
 
-        private static byte[] GetImageFromBundle(int startPos, string bundle)
+        private static byte[] GetImageFromBundle(long startPos, string bundle)
         {
             using FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
             fs.Seek(startPos, SeekOrigin.Begin);
@@ -110,13 +110,14 @@ namespace BELMEZA.MapService.ArcGIS
             {
                 try
                 {
-                    // Read errors are swallowed, so a partly filled buffer can be returned.
+                    // A read error gives an empty array, as an empty slot does, rather than a partly
+                    // filled buffer.
                     fs.Read(img, 0, imgSizeValue);
                     fs.Close();
                 }
                 catch (Exception)
                 {
-
+                    return new byte[] { };
                 }
 
             }
