@@ -108,7 +108,7 @@ namespace BELMEZA.MapService.ArcGIS
         /// </summary>
         private static byte[] GetImageFromBundle(int startPos, string bundle)
         {
-            FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
             fs.Seek(startPos, SeekOrigin.Begin);
             byte[] imgSize = new byte[4];
             fs.Read(imgSize, 0, imgSize.Length);
@@ -122,6 +122,7 @@ namespace BELMEZA.MapService.ArcGIS
                 }
                 catch (Exception)
                 {
+                    return new byte[] { };
                 }
 
             }
