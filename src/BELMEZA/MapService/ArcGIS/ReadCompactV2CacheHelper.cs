@@ -36,12 +36,11 @@ namespace BELMEZA.MapService.ArcGIS
             return GetImageFromBundle(config, row, col, bundle);
         }
 
-        private static byte[] GetImageFromBundle(CacheInfo config, int row, int col,  string bundlx)
+        private static byte[] GetImageFromBundle(CacheInfo config, int row, int col,  string bundle)
         {
-            // The variable named bundlx holds the .bundle path; in this format there is no
-            // separate index file.
-            if (!File.Exists(bundlx))
-                throw new Exception("未找到切片文件" + bundlx);
+            // In this format there is no separate index file; the index sits in the .bundle.
+            if (!File.Exists(bundle))
+                throw new Exception("未找到切片文件" + bundle);
             int newrow = config.CacheStorageInfo.PacketSize * (row / config.CacheStorageInfo.PacketSize);
             int newcol = config.CacheStorageInfo.PacketSize * (col / config.CacheStorageInfo.PacketSize);
 
@@ -50,7 +49,7 @@ namespace BELMEZA.MapService.ArcGIS
             row -= newrow;
             col -= newcol;
                      
-            using FileStream fs = new FileStream(bundlx, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(bundle, FileMode.Open, FileAccess.Read);
 
             int tempRow = config.CacheStorageInfo.PacketSize * (row / config.CacheStorageInfo.PacketSize);
             int tempCol = config.CacheStorageInfo.PacketSize * (col / config.CacheStorageInfo.PacketSize);
@@ -61,19 +60,19 @@ namespace BELMEZA.MapService.ArcGIS
             // bytes are read as the offset.
             fs.Seek(64 + seek * 8, SeekOrigin.Begin);
 
-            byte[] temp = new byte[4];
-            fs.Read(temp, 0, 4);
+            byte[] offsetBytes = new byte[4];
+            fs.Read(offsetBytes, 0, 4);
 
             // The stored offset points past the tile's 4-byte length, so 4 is subtracted to land
             // on that length field.
-            long startPos = (temp[0] & 0xFF) + ((temp[1] & 0xFF) * 256L) + ((temp[2] & 0xFF) * 65536L) + ((temp[3] & 0xFF) * 16777216L) - 4;
+            long startPos = (offsetBytes[0] & 0xFF) + ((offsetBytes[1] & 0xFF) * 256L) + ((offsetBytes[2] & 0xFF) * 65536L) + ((offsetBytes[3] & 0xFF) * 16777216L) - 4;
           
             fs.Seek(startPos, SeekOrigin.Begin);
-            byte[] byte9 = new byte[4];
-            fs.Read(byte9, 0, 4);
+            byte[] lengthBytes = new byte[4];
+            fs.Read(lengthBytes, 0, 4);
             // A length with the top byte at 0x80 or above overflows into a negative int and the
             // allocation below throws.
-            int imageLength = (byte9[0] & 0xFF) + ((byte9[1] & 0xFF) * 256) + ((byte9[2] & 0xFF) * 65536) + ((byte9[3] & 0xFF) * 16777216);
+            int imageLength = (lengthBytes[0] & 0xFF) + ((lengthBytes[1] & 0xFF) * 256) + ((lengthBytes[2] & 0xFF) * 65536) + ((lengthBytes[3] & 0xFF) * 16777216);
            
             byte[] buffer = new byte[imageLength];
             if (imageLength > 0)
