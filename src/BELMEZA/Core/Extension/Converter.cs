@@ -228,7 +228,7 @@ namespace BELMEZA.Core.Extension
         public static ushort ToUInt16(this object obj)
         {
             // Passes ushort.MaxValue as the cap, so only the type range limits the result.
-            return ToUInt16(obj, (ushort)0, ushort.MaxValue);
+            return ToUInt16(obj, 0, ushort.MaxValue);
         }
         public static ushort ToUInt16(this object obj, ushort defaultValue, ushort maxValueAllowed = ushort.MaxValue)
         {

@@ -70,7 +70,7 @@ namespace BELMEZA.MapService.ArcGIS
 
             // The offset is a 5-byte little-endian number, summed as a long so that offsets of 2^31
             // and more come out right.
-            long startPos = ((long)(s[4] & 0xFF)) * 256 * 256 * 256 * 256 + ((long)(s[3] & 0xFF)) * 256 * 256 * 256 + ((int)(s[2] & 0xFF)) * 256 * 256 + ((int)(s[1] & 0xFF)) * 256 + ((int)(s[0] & 0xFF));
+            long startPos = ((long)(s[4] & 0xFF)) * 256 * 256 * 256 * 256 + ((long)(s[3] & 0xFF)) * 256 * 256 * 256 + (s[2] & 0xFF) * 256 * 256 + (s[1] & 0xFF) * 256 + (s[0] & 0xFF);
             return startPos;
         }
 
@@ -103,7 +103,7 @@ namespace BELMEZA.MapService.ArcGIS
             byte[] imgSize = new byte[4];
             fs.Read(imgSize, 0, imgSize.Length);
             // Each bundled tile starts with a 4-byte little-endian length.
-            int imgSizeValue = ((int)(imgSize[3] & 0xFF)) * 256 * 256 * 256 + ((int)(imgSize[2] & 0xFF)) * 256 * 256 + ((int)(imgSize[1] & 0xFF)) * 256 + ((int)(imgSize[0] & 0xFF));
+            int imgSizeValue = (imgSize[3] & 0xFF) * 256 * 256 * 256 + (imgSize[2] & 0xFF) * 256 * 256 + (imgSize[1] & 0xFF) * 256 + (imgSize[0] & 0xFF);
             byte[] img = new byte[imgSizeValue];
             // A zero length means an empty tile slot, and an empty array is returned.
             if (imgSizeValue != 0)

@@ -111,7 +111,7 @@ namespace BELMEZA.MapService.ArcGIS
             fs.Seek(startPos, SeekOrigin.Begin);
             byte[] imgSize = new byte[4];
             fs.Read(imgSize, 0, imgSize.Length);
-            int imgSizeValue = ((int)(imgSize[3] & 0xFF)) * 256 * 256 * 256 + ((int)(imgSize[2] & 0xFF)) * 256 * 256 + ((int)(imgSize[1] & 0xFF)) * 256 + ((int)(imgSize[0] & 0xFF));
+            int imgSizeValue = (imgSize[3] & 0xFF) * 256 * 256 * 256 + (imgSize[2] & 0xFF) * 256 * 256 + (imgSize[1] & 0xFF) * 256 + (imgSize[0] & 0xFF);
             byte[] img = new byte[imgSizeValue];
             if (imgSizeValue != 0)
             {
