@@ -393,16 +393,16 @@ namespace BELMEZA.MapService.ArcGIS
         private TileImageInfo ParseTileImageInfo(XmlReader reader)
         {
             TileImageInfo info = new TileImageInfo();
-            using (XmlReader tileCacheReader = reader.ReadSubtree())
+            using (XmlReader tileImageReader = reader.ReadSubtree())
             {
-                while (tileCacheReader.Read())
+                while (tileImageReader.Read())
                 {
-                    if (!tileCacheReader.IsStartElement())
+                    if (!tileImageReader.IsStartElement())
                         continue;
 
                     // Only CacheTileFormat is read; CompressionQuality and Antialiasing keep their
                     // defaults.
-                    if (string.Equals(tileCacheReader.LocalName, "CacheTileFormat", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(tileImageReader.LocalName, "CacheTileFormat", StringComparison.OrdinalIgnoreCase))
                     {
                         string type = this.ReadElementContent(reader);
                         // The comparisons are case-sensitive; any value not listed, including a
@@ -432,21 +432,21 @@ namespace BELMEZA.MapService.ArcGIS
         private CacheStorageInfo ParseCacheStorageInfo(XmlReader reader)
         {
             CacheStorageInfo info = new CacheStorageInfo();
-            using (XmlReader tileCacheReader = reader.ReadSubtree())
+            using (XmlReader cacheStorageReader = reader.ReadSubtree())
             {
-                while (tileCacheReader.Read())
+                while (cacheStorageReader.Read())
                 {
-                    if (!tileCacheReader.IsStartElement())
+                    if (!cacheStorageReader.IsStartElement())
                         continue;
 
-                    if (string.Equals(tileCacheReader.LocalName, "StorageFormat", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(cacheStorageReader.LocalName, "StorageFormat", StringComparison.OrdinalIgnoreCase))
                     {
                         string val = this.ReadElementContent(reader);
                         // StorageFormat is kept as raw text; CacheHelper compares it with the
                         // compact storage mode names.
                         info.StorageFormat = val;
                     }
-                    else if (string.Equals(tileCacheReader.LocalName, "PacketSize", StringComparison.OrdinalIgnoreCase))
+                    else if (string.Equals(cacheStorageReader.LocalName, "PacketSize", StringComparison.OrdinalIgnoreCase))
                     {
                         string val = this.ReadElementContent(reader);
                         // PacketSize is the tile count along each side of a bundle; the compact
