@@ -90,7 +90,7 @@ namespace Notification.Droid.ReceiverHandlers
             string MsgID = bundle.GetString(JPushInterface.ExtraMsgId);
             string ContentType = bundle.GetString(JPushInterface.ExtraContentType);
             string HtmlPath = bundle.GetString("cn.jpush.android.HTML_PATH");
-            string Resourcesso = bundle.GetString("cn.jpush.android.HTML_RES");
+            string HtmlRes = bundle.GetString("cn.jpush.android.HTML_RES");
             DemoApp.AppContext.LastedPushNotificationTitle = Title;
             DemoApp.AppContext.LastedPushAlert = Alert;
         }
@@ -98,13 +98,12 @@ namespace Notification.Droid.ReceiverHandlers
     /// <summary>
     /// 极光推送服务注册
     /// </summary>
-    public class RegisrationHandler : BaseHandler
+    public class RegistrationHandler : BaseHandler
     {
         /// <summary>
-        /// Matched on the literal action string; the handler is only picked when the broadcast
-        /// carries exactly this action.
+        /// The handler is only picked when the broadcast carries exactly this action.
         /// </summary>
-        public override string Action { get { return "cn.jpush.android.intent.REGISTRATION"; } }
+        public override string Action { get { return JPushInterface.ActionRegistrationId; } }
 
         public override void Handle(Bundle bundle)
         {
