@@ -54,14 +54,14 @@ namespace Tests
         public async Task HandlerTakesEachActionItsHandlerAndDropsTheRest()
         {
             await ReceiverHandler.Handle(JPushInterface.ActionNotificationReceived, Notice("寒潮预警"));
-            Assert.Equal("寒潮预警", DemoApp.AppContext.LastedPushNotificationTitle);
-            Assert.Equal("寒潮预警!", DemoApp.AppContext.LastedPushAlert);
+            Assert.Equal("寒潮预警", DemoApp.AppContext.LatestPushNotificationTitle);
+            Assert.Equal("寒潮预警!", DemoApp.AppContext.LatestPushAlert);
 
             await ReceiverHandler.Handle(" ", Notice("blank"));
             await ReceiverHandler.Handle(JPushInterface.ActionNotificationReceived, null);
             await ReceiverHandler.Handle("cn.jpush.android.intent.CONNECTION", Notice("other"));
             await ReceiverHandler.Handle(JPushInterface.ActionMessageReceived, Notice("message"));
-            Assert.Equal("寒潮预警", DemoApp.AppContext.LastedPushNotificationTitle);
+            Assert.Equal("寒潮预警", DemoApp.AppContext.LatestPushNotificationTitle);
         }
 
         [Fact]

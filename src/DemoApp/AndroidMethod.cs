@@ -89,7 +89,7 @@ namespace DemoApp
         [Export("GetJpushTitle")]
         public string GetJpushTitle()
         {
-            return AppContext.LastedPushNotificationTitle;
+            return AppContext.LatestPushNotificationTitle;
         }
         /// <summary>
         /// 获取最新的推送消息内容
@@ -98,7 +98,7 @@ namespace DemoApp
         [Export("GetJpushContent")]
         public string GetJpushContent()
         {
-            return AppContext.LastedPushAlert;
+            return AppContext.LatestPushAlert;
         }
         /// <summary>
         /// 经纬度转换WGS84转GCJ02

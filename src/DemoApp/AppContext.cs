@@ -13,8 +13,8 @@ namespace DemoApp
 {
     public static class AppContext
     {
-        public static string LastedPushNotificationTitle { get; set; }
-        public static string LastedPushAlert { get; set; }
+        public static string LatestPushNotificationTitle { get; set; }
+        public static string LatestPushAlert { get; set; }
         public static bool NextToExit;
 
         /// <summary>

@@ -91,8 +91,8 @@ namespace Notification.Droid.ReceiverHandlers
             string ContentType = bundle.GetString(JPushInterface.ExtraContentType);
             string HtmlPath = bundle.GetString("cn.jpush.android.HTML_PATH");
             string HtmlRes = bundle.GetString("cn.jpush.android.HTML_RES");
-            DemoApp.AppContext.LastedPushNotificationTitle = Title;
-            DemoApp.AppContext.LastedPushAlert = Alert;
+            DemoApp.AppContext.LatestPushNotificationTitle = Title;
+            DemoApp.AppContext.LatestPushAlert = Alert;
         }
     }
     /// <summary>
