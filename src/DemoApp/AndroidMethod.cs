@@ -297,7 +297,7 @@ namespace DemoApp
                 CreateDirectoryForPictures();
             }
             Java.IO.File file = new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures), "rfkx_" + Android.OS.SystemClock.CurrentThreadTimeMillis() + ".png");
-            Intent intent = new Intent(Intent.ActionGetContent, (Android.Net.Uri)null);
+            Intent intent = new Intent(Intent.ActionGetContent, null);
             intent.SetType("image/*");
             Android.Net.Uri photoUri = Android.Net.Uri.FromFile(file); //传递路径
             intent.PutExtra(MediaStore.ExtraOutput, photoUri);//更改系统默认存储路径
@@ -313,7 +313,6 @@ namespace DemoApp
         {
             try
             {
-                string dd = string.Empty;
                 //第三方接口：http://www.weather.com.cn/data/cityinfo/101230301.html json返回的
                 HttpWebRequest request;
                 request = (HttpWebRequest)HttpWebRequest.Create("http://www.weather.com.cn/data/cityinfo/101230301.html");
@@ -323,9 +322,7 @@ namespace DemoApp
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                 {
-                    dd = sr.ReadToEnd().Replace("℃", "");
-                    sr.Close();
-                    return dd;
+                    return sr.ReadToEnd().Replace("℃", "");
                 }
             }
             catch (System.Exception)
@@ -390,11 +387,11 @@ namespace DemoApp
                     return "";
                 }
                 NavModel model = JsonConvert.DeserializeObject<NavModel>(json);
-                PointD GCJPoint = CoodConvert.GPS84ToGCJ02(new PointD(double.Parse(model.tlng), double.Parse(model.tlat)));
-                PointD GSJPoint = CoodConvert.GPS84ToGCJ02(new PointD(double.Parse(model.flng), double.Parse(model.flat)));
+                PointD toPoint = CoodConvert.GPS84ToGCJ02(new PointD(double.Parse(model.tlng), double.Parse(model.tlat)));
+                PointD fromPoint = CoodConvert.GPS84ToGCJ02(new PointD(double.Parse(model.flng), double.Parse(model.flat)));
                 StringBuilder stringBuilder = new StringBuilder("amapuri://route/plan/?sid=BGVIS1");
-                stringBuilder.Append("&slat=").Append(GSJPoint.Y).Append("&slon=").Append(GSJPoint.X).Append("&did=BGVIS2")
-                                .Append("&dlat=").Append(GCJPoint.Y).Append("&dlon=").Append(GCJPoint.X).Append("&dev=").Append(0)
+                stringBuilder.Append("&slat=").Append(fromPoint.Y).Append("&slon=").Append(fromPoint.X).Append("&did=BGVIS2")
+                                .Append("&dlat=").Append(toPoint.Y).Append("&dlon=").Append(toPoint.X).Append("&dev=").Append(0)
                                 .Append("&t=").Append(model.navtype == "2" ? "2" : "0");
                 //创建一个广播意图 和广播意图关联的URI 和路线规划的方式
                 Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(stringBuilder.ToString()));
@@ -718,7 +715,7 @@ namespace DemoApp
             {
                 return;
             }
-            Intent intent = new Intent($"android.intent.action.VIEW");
+            Intent intent = new Intent(Intent.ActionView);
             intent.SetDataAndType(Android.Net.Uri.Parse("file://" + filePath), "application/vnd.android.package-archive");
             intent.SetFlags(ActivityFlags.NewTask);
             context.StartActivity(intent);

@@ -14,9 +14,9 @@ namespace PublicService.Android
         /// initializes binds it to its context.
         /// </summary>
         public static LocationClient _LocationClient;
-        public MyLocation(global::Android.Content.Context applicationContex)
+        public MyLocation(global::Android.Content.Context applicationContext)
         {
-            _ApplicationContext = applicationContex;
+            _ApplicationContext = applicationContext;
         }
 
         /// <summary>
